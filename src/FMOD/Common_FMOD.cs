@@ -54,3 +54,44 @@ namespace FMOD {
 		}
 	}
 }
+namespace FMOD {
+	/// <summary>
+	/// <description>Result codes of every FMOD call</description>
+	/// </summary>
+	public enum RESULT : int {
+		OK = 0,
+		ERR_FILE_BAD = 13,
+		ERR_FILE_EOF = 16,
+		ERR_FILE_NOTFOUND = 18,
+		ERR_FORMAT = 19,
+		ERR_INVALID_HANDLE = 30,
+		ERR_INVALID_PARAM = 31,
+		ERR_MEMORY = 38,
+	}
+	[Flags]
+	public enum INITFLAGS : uint {
+		NORMAL = 0x00000000,
+	}
+	[Flags]
+	public enum MODE : uint {
+		/// <summary>Decompress at runtime, streaming from the source provided.</summary>
+		CREATESTREAM = 0x00000080,
+	}
+	[Flags]
+	public enum TIMEUNIT : uint {
+		/// <summary>Bytes, related to PCM samples * channels * datawidth (ie 16bit = 2 bytes).</summary>
+		PCMBYTES = 0x00000004,
+	}
+	public enum SOUND_FORMAT : int {
+		NONE,
+		PCM8,
+		PCM16,
+		PCM24,
+		PCM32,
+		PCMFLOAT,
+	}
+	public enum SOUND_TYPE : int {
+		UNKNOWN = 0,
+		FSB = 5,
+	}
+}

@@ -486,7 +486,7 @@ namespace Fmod_Bank_Tools
 							reader.Position = soundhead + 12;
 							int sndhsize = reader.ReadInt32();
 							reader.Position = 0;
-							int fsb_filesize = Functions.FileSize(fsb_tmp_path);
+							int fsb_filesize = Info.Fileinfo(fsb_tmp_path);
 
 							byte[] OrgHeaderdata = new byte[sndhsize];
 							byte[] fsbdata = new byte[1024];
