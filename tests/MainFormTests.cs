@@ -1,10 +1,17 @@
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 namespace Fmod_Bank_Tools.Tests
 {
 	public class MainFormTests
 	{
+		private static string Data(string file)
+		{
+			return Path.Combine(Window.AppDir, "data", file);
+		}
+
 		[Fact]
 		public void StartWritesDefaultFoldersThatTheNextStartReads()
 		{
@@ -26,6 +33,23 @@ namespace Fmod_Bank_Tools.Tests
 		}
 
 		[Fact]
+		public void ChosenFolderIsSavedForTheNextStart()
+		{
+			Window.NewFolders();
+			string chosen = Path.Combine(Window.AppDir, "data");
+			using (Window window = new Window())
+			{
+				window.Invoke(() => window.Form.Controls.Find("wav_textBox", true)[0].Text = chosen);
+				window.Click("wavFolder_button");
+				Assert.Equal(new[] { "Browse For Folder" }, window.Messages);
+			}
+			using (Window window = new Window())
+			{
+				Assert.Equal(chosen, window.Text("wav_textBox"));
+			}
+		}
+
+		[Fact]
 		public void AboutShowsAMessage()
 		{
 			Window.NewFolders();
@@ -33,6 +57,56 @@ namespace Fmod_Bank_Tools.Tests
 			{
 				window.Click(window.Invoke(() => window.Form.MainMenuStrip.Items["aboutToolStripMenuItem"]));
 				Assert.Equal(new[] { "About Fmod Bank Tools" }, window.Messages);
+			}
+		}
+
+		[Fact]
+		public void ExitEndsTheProgram()
+		{
+			Window.NewFolders();
+			using (Window window = new Window())
+			{
+				ToolStripItem exit = window.MenuItem("fileToolStripMenuItem", "exitToolStripMenuItem");
+				window.Form.BeginInvoke((MethodInvoker)exit.PerformClick);
+				Assert.True(window.Ended());
+			}
+		}
+
+		[Fact]
+		public void FsbInfoListsEachFsbWithItsVersionAndFormat()
+		{
+			Window.NewFolders();
+			using (Window window = new Window())
+			{
+				ToolStripItem info = window.MenuItem("fileToolStripMenuItem", "fSBInfoToolStripMenuItem");
+				window.Click(info);
+				Assert.Equal(new[] { "No FSB Files" }, window.Messages);
+
+				File.Copy(Data("test.fsb"), Path.Combine(Window.AppDir, "fsb", "test.fsb"));
+				window.Click(info);
+				FSBList list = window.OtherForms().OfType<FSBList>().Single();
+				string[] row = window.Invoke(() => ((ListView)list.Controls[0]).Items.Cast<ListViewItem>().Single().SubItems.Cast<ListViewItem.ListViewSubItem>().Select(cell => cell.Text).ToArray());
+				Assert.Equal(new[] { "test.fsb", "FSB5", "PCM16", "165 bytes" }, row);
+				Assert.Equal("Fmod FSB List", window.Invoke(() => list.Text));
+			}
+		}
+
+		[Fact]
+		public void OptionsSetTheFormatAndQualityForBuild()
+		{
+			Window.NewFolders();
+			using (Window window = new Window())
+			{
+				window.Click(window.MenuItem("optionsToolStripMenuItem", "fmodBankProfileToolStripMenuItem"));
+				Fmod_Bank_Options options = window.OtherForms().OfType<Fmod_Bank_Options>().Single();
+				window.Invoke(() =>
+				{
+					((ComboBox)options.Controls.Find("format_comboBox", true)[0]).SelectedItem = "FADPCM";
+					((NumericUpDown)options.Controls.Find("quality_numericUpDown", true)[0]).Value = 40;
+					return 0;
+				});
+				Assert.Equal("FADPCM", Global.format);
+				Assert.Equal(40, Global.quality);
 			}
 		}
 	}

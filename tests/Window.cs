@@ -4,20 +4,26 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using Fmod_Bank_Tools;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Fmod_Bank_Tools.Tests
 {
 	/// <summary>
-	/// Starts the program's main window on a UI thread of its own, as Program.Main does, with new
-	/// bank, wav, build and fsb folders and no Config.ini beside the exe. It answers the message
-	/// boxes the window shows, keeping their captions.
+	/// Starts the program's main window as Program.Main does, on a UI thread of its own, and
+	/// answers the message boxes and dialogs it shows, keeping their captions. NewFolders gives new
+	/// bank, wav, build and fsb folders and no Config.ini beside the exe.
 	/// </summary>
 	sealed class Window : IDisposable
 	{
 		public static readonly string AppDir = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
+		// Mono's WinForms runs every BackgroundWorker's completion on the first UI thread of the
+		// process, so that one stays for the whole run.
+		private static readonly Thread firstUiThread = StartUiThread(() =>
+		{
+			new WindowsFormsSynchronizationContext().Dispose();
+			Application.Run();
+		});
 		public readonly List<string> Messages = new List<string>();
 		public MainForm Form;
 		private readonly Thread thread;
@@ -34,11 +40,20 @@ namespace Fmod_Bank_Tools.Tests
 			}
 		}
 
+		private static Thread StartUiThread(ThreadStart run)
+		{
+			Thread thread = new Thread(run);
+			thread.IsBackground = true;
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			return thread;
+		}
+
 		public Window()
 		{
 			ManualResetEventSlim shown = new ManualResetEventSlim();
 			Exception failure = null;
-			thread = new Thread(() =>
+			thread = StartUiThread(() =>
 			{
 				try
 				{
@@ -52,8 +67,6 @@ namespace Fmod_Bank_Tools.Tests
 					shown.Set();
 				}
 			});
-			thread.SetApartmentState(ApartmentState.STA);
-			thread.Start();
 			if (!shown.Wait(TimeSpan.FromSeconds(60)))
 				throw new TimeoutException("the main window did not open");
 			if (failure != null)
@@ -82,32 +95,54 @@ namespace Fmod_Bank_Tools.Tests
 		}
 
 		/// <summary>
-		/// Clicks the menu item, then waits until it is enabled and no message box is open,
-		/// answering each one.
+		/// Clicks the menu item, then waits until it is enabled and no message box or dialog is
+		/// open, closing each message box and answering each dialog with OK.
 		/// </summary>
 		public void Click(ToolStripItem item)
 		{
-			Form.BeginInvoke((Action)item.PerformClick);
+			Click(item.PerformClick, () => item.Enabled);
+		}
+
+		public void Click(string button)
+		{
+			Click(((Button)Invoke(() => Form.Controls.Find(button, true)[0])).PerformClick, () => true);
+		}
+
+		private void Click(Action click, Func<bool> done)
+		{
+			Form.BeginInvoke(click);
 			DateTime end = DateTime.Now.AddSeconds(60);
 			for (Thread.Sleep(500); DateTime.Now < end; Thread.Sleep(100))
 			{
-				Form[] boxes = OtherForms().Where(form => form.GetType().Name == "MessageBoxForm").ToArray();
+				Form[] boxes = OtherForms().Where(form => form.GetType().Name == "MessageBoxForm" || form.GetType().Name == "DialogForm").ToArray();
 				foreach (Form box in boxes)
 				{
-					Messages.Add(Invoke(() => box.Text));
-					Invoke(() => { box.Close(); return 0; });
+					Messages.Add((string)box.Invoke((Func<string>)(() => box.Text)));
+					box.Invoke((MethodInvoker)(() =>
+					{
+						if (box.GetType().Name == "DialogForm")
+							box.Controls.OfType<Button>().Single(button => button.Text == "OK").PerformClick();
+						else
+							box.Close();
+					}));
 				}
-				if (boxes.Length == 0 && Invoke(() => item.Enabled))
+				if (boxes.Length == 0 && Invoke(done))
 					return;
 			}
-			throw new TimeoutException($"{item.Text} did not finish");
+			throw new TimeoutException("the click did not finish");
+		}
+
+		/// <summary>Waits for the window's UI thread to end.</summary>
+		public bool Ended()
+		{
+			return thread.Join(TimeSpan.FromSeconds(30));
 		}
 
 		public void Dispose()
 		{
 			if (thread.IsAlive)
 				Invoke(() => { Form.Close(); return 0; });
-			thread.Join();
+			thread.Join(TimeSpan.FromSeconds(30));
 		}
 	}
 }
