@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -10,23 +11,21 @@ using System.Windows.Forms;
 namespace Fmod_Bank_Tools.Tests
 {
 	/// <summary>
-	/// Starts the program's main window as Program.Main does, on a UI thread of its own, and
-	/// answers the message boxes and dialogs it shows, keeping their captions. NewFolders gives new
-	/// bank, wav, build and fsb folders and no Config.ini beside the exe.
+	/// Starts the program's main window as Program.Main does, on the one UI thread that the
+	/// windows of all tests share in turn, and answers the message boxes and dialogs it shows,
+	/// keeping their captions. NewFolders gives new bank, wav, build and fsb folders and no
+	/// Config.ini beside the exe.
 	/// </summary>
 	sealed class Window : IDisposable
 	{
 		public static readonly string AppDir = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
-		// Mono's WinForms runs every BackgroundWorker's completion on the first UI thread of the
-		// process, so that one stays for the whole run.
-		private static readonly Thread firstUiThread = StartUiThread(() =>
-		{
-			new WindowsFormsSynchronizationContext().Dispose();
-			Application.Run();
-		});
+		private static readonly BlockingCollection<Window> starts = new BlockingCollection<Window>();
+		private static readonly Thread uiThread = StartUiThread();
 		public readonly List<string> Messages = new List<string>();
 		public MainForm Form;
-		private readonly Thread thread;
+		private readonly ManualResetEventSlim shown = new ManualResetEventSlim();
+		private readonly ManualResetEventSlim closed = new ManualResetEventSlim();
+		private Exception failure;
 
 		public static void NewFolders()
 		{
@@ -40,9 +39,29 @@ namespace Fmod_Bank_Tools.Tests
 			}
 		}
 
-		private static Thread StartUiThread(ThreadStart run)
+		private static Thread StartUiThread()
 		{
-			Thread thread = new Thread(run);
+			Thread thread = new Thread(() =>
+			{
+				foreach (Window window in starts.GetConsumingEnumerable())
+				{
+					try
+					{
+						window.Form = new MainForm();
+						window.Form.Shown += (sender, e) => window.shown.Set();
+						Application.Run(window.Form);
+						// Mono leaves a second quit message behind when the main window closes,
+						// which would end the next window's message loop at once.
+						Application.DoEvents();
+					}
+					catch (Exception e)
+					{
+						window.failure = e;
+						window.shown.Set();
+					}
+					window.closed.Set();
+				}
+			});
 			thread.IsBackground = true;
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.Start();
@@ -51,22 +70,7 @@ namespace Fmod_Bank_Tools.Tests
 
 		public Window()
 		{
-			ManualResetEventSlim shown = new ManualResetEventSlim();
-			Exception failure = null;
-			thread = StartUiThread(() =>
-			{
-				try
-				{
-					Form = new MainForm();
-					Form.Shown += (sender, e) => shown.Set();
-					Application.Run(Form);
-				}
-				catch (Exception e)
-				{
-					failure = e;
-					shown.Set();
-				}
-			});
+			starts.Add(this);
 			if (!shown.Wait(TimeSpan.FromSeconds(60)))
 				throw new TimeoutException("the main window did not open");
 			if (failure != null)
@@ -110,9 +114,14 @@ namespace Fmod_Bank_Tools.Tests
 
 		private void Click(Action click, Func<bool> done)
 		{
+			// Mono runs a BeginInvoke in the caller's SynchronizationContext; with none, the click
+			// runs in the window's own, where its BackgroundWorkers report back.
+			SynchronizationContext.SetSynchronizationContext(null);
 			Form.BeginInvoke(click);
+			// Returns once the click has run, or has opened a modal box whose loop runs this.
+			Invoke(() => 0);
 			DateTime end = DateTime.Now.AddSeconds(60);
-			for (Thread.Sleep(500); DateTime.Now < end; Thread.Sleep(100))
+			for (; DateTime.Now < end; Thread.Sleep(100))
 			{
 				Form[] boxes = OtherForms().Where(form => form.GetType().Name == "MessageBoxForm" || form.GetType().Name == "DialogForm").ToArray();
 				foreach (Form box in boxes)
@@ -132,17 +141,17 @@ namespace Fmod_Bank_Tools.Tests
 			throw new TimeoutException("the click did not finish");
 		}
 
-		/// <summary>Waits for the window's UI thread to end.</summary>
+		/// <summary>Waits for the window's message loop to end.</summary>
 		public bool Ended()
 		{
-			return thread.Join(TimeSpan.FromSeconds(30));
+			return closed.Wait(TimeSpan.FromSeconds(30));
 		}
 
 		public void Dispose()
 		{
-			if (thread.IsAlive)
+			if (!closed.IsSet)
 				Invoke(() => { Form.Close(); return 0; });
-			thread.Join(TimeSpan.FromSeconds(30));
+			closed.Wait(TimeSpan.FromSeconds(30));
 		}
 	}
 }
