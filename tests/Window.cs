@@ -20,7 +20,6 @@ namespace Fmod_Bank_Tools.Tests
 	{
 		public static readonly string AppDir = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
 		private static readonly BlockingCollection<Window> starts = new BlockingCollection<Window>();
-		private static readonly Thread uiThread = StartUiThread();
 		public readonly List<string> Messages = new List<string>();
 		public MainForm Form;
 		private readonly ManualResetEventSlim shown = new ManualResetEventSlim();
@@ -39,7 +38,7 @@ namespace Fmod_Bank_Tools.Tests
 			}
 		}
 
-		private static Thread StartUiThread()
+		static Window()
 		{
 			Thread thread = new Thread(() =>
 			{
@@ -65,7 +64,6 @@ namespace Fmod_Bank_Tools.Tests
 			thread.IsBackground = true;
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.Start();
-			return thread;
 		}
 
 		public Window()

@@ -53,8 +53,6 @@ namespace FMOD {
 			}
 		}
 	}
-}
-namespace FMOD {
 	/// <summary>
 	/// <description>Result codes of every FMOD call</description>
 	/// </summary>

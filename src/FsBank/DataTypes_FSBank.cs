@@ -38,8 +38,6 @@ namespace FsBank {
 			}
 		}
 	}
-}
-namespace FsBank {
 	/// <summary>Result codes of every FSBank call.</summary>
 	public enum FSBANK_RESULT : int {
 		FSBANK_OK = 0,
