@@ -52,6 +52,13 @@ static Object *find(void *handle, int kind)
     return objects[index - 1];
 }
 
+/* Frees the object and empties its place in the table. */
+static void drop(void *handle)
+{
+    free(objects[(uintptr_t)handle - 1]);
+    objects[(uintptr_t)handle - 1] = NULL;
+}
+
 /* Frees a sound with its subsounds, or a subsound, which leaves its sound. */
 static void release_sound(void *handle)
 {
@@ -66,8 +73,7 @@ static void release_sound(void *handle)
     free(o->subsounds);
     free(o->file);
     free(o->name);
-    free(o);
-    objects[(uintptr_t)handle - 1] = NULL;
+    drop(handle);
 }
 
 int FMOD_System_Create(void **system)
@@ -92,8 +98,7 @@ int FMOD_System_Release(void *system)
 {
     if (!find(system, KIND_SYSTEM))
         return ERR_INVALID_HANDLE;
-    free(objects[(uintptr_t)system - 1]);
-    objects[(uintptr_t)system - 1] = NULL;
+    drop(system);
     return OK;
 }
 
