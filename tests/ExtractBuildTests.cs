@@ -60,7 +60,11 @@ namespace Fmod_Bank_Tools.Tests
 			{
 				Extract(window);
 				File.Delete(Path.Combine(Window.AppDir, "fsb", "test.fsb"));
-				window.Click(window.MenuItem("fileToolStripMenuItem", "buildToolStripMenuItem"));
+				// The source bank is open elsewhere for reading only.
+				using (File.OpenRead(Path.Combine(Window.AppDir, "bank", "test.bank")))
+				{
+					window.Click(window.MenuItem("fileToolStripMenuItem", "buildToolStripMenuItem"));
+				}
 				Assert.Equal(new[] { "All Done", "All Done" }, window.Messages);
 				string console = window.Text("console_textBox");
 				Assert.Contains("Format: Vorbis", console);

@@ -57,7 +57,7 @@ namespace Fmod_Bank_Tools.Tests
 			FSBANK_STATEDATA_FAILED failed = (FSBANK_STATEDATA_FAILED)Marshal.PtrToStructure(item.stateData, typeof(FSBANK_STATEDATA_FAILED));
 			Assert.Equal(FSBANK_RESULT.FSBANK_ERR_FILE_NOTFOUND, failed.errorCode);
 			Assert.Contains("missing.wav", failed.errorString);
-			FSBank.ReleaseProgressItem(out item);
+			FSBank.ReleaseProgressItem(ref item);
 			FSBank.FetchNextProgressItem(out item);
 			Assert.Equal(-1, item.subSoundIndex);
 			FSBank.Release();

@@ -83,7 +83,11 @@ namespace Fmod_Bank_Tools.Tests
 				Assert.Equal(new[] { "No FSB Files" }, window.Messages);
 
 				File.Copy(Data("test.fsb"), Path.Combine(Window.AppDir, "fsb", "test.fsb"));
-				window.Click(info);
+				// The fsb is open elsewhere for reading only.
+				using (File.OpenRead(Path.Combine(Window.AppDir, "fsb", "test.fsb")))
+				{
+					window.Click(info);
+				}
 				FSBList list = window.OtherForms().OfType<FSBList>().Single();
 				string[] row = window.Invoke(() => ((ListView)list.Controls[0]).Items.Cast<ListViewItem>().Single().SubItems.Cast<ListViewItem.ListViewSubItem>().Select(cell => cell.Text).ToArray());
 				Assert.Equal(new[] { "test.fsb", "FSB5", "PCM16", "165 bytes" }, row);

@@ -12,6 +12,7 @@ using System.Diagnostics;
 using PackageIO;
 using FMOD;
 using System.Reflection;
+using System.Threading.Tasks;
 
 namespace Fmod_Bank_Tools
 {
@@ -269,6 +270,7 @@ namespace Fmod_Bank_Tools
 							WriteWavHeader(wavpath, Convert.ToUInt32(frequency), Convert.ToInt16(bits), Convert.ToInt16(channels), length, WavBuffer);
 
 							Marshal.FreeHGlobal(readBuffer);
+							readBuffer = IntPtr.Zero;
 
 							// write the name of the wav to the wav txt file to use when building the fsb files.
 							wavtxt.WriteLine($"{wavname}.wav");
@@ -318,6 +320,27 @@ namespace Fmod_Bank_Tools
 			{
 				MessageBox.Show("Error occurred, report it to Draneza : " + ex, "Hmm, something stuffed up :(", MessageBoxButtons.OK, MessageBoxIcon.Error);									
 				e.Cancel = true;
+
+				// Release what the failed bank still holds; the list keeps the wavs written.
+				if (wavtxt != null)
+				{
+					wavtxt.Close();
+				}
+
+				if (readBuffer != IntPtr.Zero)
+				{
+					Marshal.FreeHGlobal(readBuffer);
+				}
+
+				if (sound != (Sound)null)
+				{
+					sound.release();
+				}
+
+				if (system != (FMOD.System)null)
+				{
+					system.release();
+				}
 			}	
 		}
 
@@ -427,7 +450,7 @@ namespace Fmod_Bank_Tools
 				{
 					// The list file's name must match a .bank in the source folder, or the open
 					// throws and the build stops.
-					reader = new Reader(new FileStream(banksrc_path + "\\" + filename + ".bank", FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite), Endian.Little);
+					reader = new Reader(new FileStream(banksrc_path + "\\" + filename + ".bank", FileMode.Open, FileAccess.Read, FileShare.ReadWrite), Endian.Little);
 									
 					process = new Process
 					{
@@ -444,9 +467,19 @@ namespace Fmod_Bank_Tools
 						EnableRaisingEvents = true
 					};
 
+					// The fsb left by extraction is removed first, so the check below only
+					// finds an fsb that this encoder run wrote.
+					if (File.Exists(fsb_tmp_path))
+					{
+						File.Delete(fsb_tmp_path);
+					}
+
 					process.Start();
 
 					string str = string.Empty;
+					// Stderr is read while stdout is, so an encoder that fills it cannot block;
+					// its lines still follow stdout's in the console.
+					Task<string> errors = process.StandardError.ReadToEndAsync();
 
 					// Each line goes to the console with percent 0, because
 					// Create_bgw_ProgressChanged only appends text.
@@ -455,7 +488,8 @@ namespace Fmod_Bank_Tools
 						Create_bgw.ReportProgress(0, str);
 					}
 									
-					while ((str = process.StandardError.ReadLine()) != null)
+					StringReader errorReader = new StringReader(errors.Result);
+					while ((str = errorReader.ReadLine()) != null)
 					{
 						Create_bgw.ReportProgress(0, str);
 					}
@@ -749,10 +783,8 @@ namespace Fmod_Bank_Tools
 				wr.WriteUInt32(dataLength);
 				wr.Write(rawWavData);
 			}
-			catch (Exception ex)
-			{
-				MessageBox.Show("Error occurred, report it to Draneza : " + ex, "Hmm, something stuffed up :(", MessageBoxButtons.OK, MessageBoxIcon.Error);
-			}
+			// A failed write reaches the caller's catch, which shows the error and stops the
+			// extraction, so the wav is not listed.
 			finally
 			{
 				if (wr != null)

@@ -37,9 +37,7 @@ namespace Fmod_Bank_Tools
             string format = String.Empty;
             try
             {
-                // Opens with ReadWrite access, so a read-only file fails and lands in the error
-                // dialog.
-                reader = new PackageIO.Reader(new FileStream(fsb, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite), PackageIO.Endian.Little, 0L);
+                reader = new PackageIO.Reader(new FileStream(fsb, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), PackageIO.Endian.Little, 0L);
 
                 fsbVersion = reader.ReadString(4);
 

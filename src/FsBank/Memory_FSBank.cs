@@ -130,7 +130,7 @@ namespace FsBank {
 		private static extern FSBANK_RESULT FSBank_FetchNextProgressItem(out FSBANK_PROGRESSITEM progressItem);
 
 		[DllImport(VERSION.dll, EntryPoint = "FSBank_ReleaseProgressItem")]
-		private static extern FSBANK_RESULT FSBank_ReleaseProgressItem(out FSBANK_PROGRESSITEM progressItem);
+		private static extern FSBANK_RESULT FSBank_ReleaseProgressItem(ref FSBANK_PROGRESSITEM progressItem);
 
 		/// <summary>
 		/// Returns the native result without checking it, so the caller must test for FSBANK_OK
@@ -163,12 +163,11 @@ namespace FsBank {
 			return FSBank_FetchNextProgressItem(out progressItem);
 		}
 		/// <summary>
-		/// The parameter is declared out, so whatever the caller passes in is not marshalled to
-		/// native code.
+		/// The parameter is passed by ref, so native code gets the item that the caller fetched.
 		/// </summary>
-		public static FSBANK_RESULT ReleaseProgressItem(out FSBANK_PROGRESSITEM progressItem)
+		public static FSBANK_RESULT ReleaseProgressItem(ref FSBANK_PROGRESSITEM progressItem)
 		{
-			return FSBank_ReleaseProgressItem(out progressItem);
+			return FSBank_ReleaseProgressItem(ref progressItem);
 		}
 	}
 }
