@@ -283,17 +283,17 @@ namespace Fmod_Bank_Tools
 					}					
 					
 					// Close all handles etc.
-					if (sound != (Sound)null)
+					if (sound != null)
 					{
 						sound.release();
 					}
 
-					if (subsound != (Sound)null)
+					if (subsound != null)
 					{
 						subsound.release();
 					}
 
-					if (system != (FMOD.System)null)
+					if (system != null)
 					{
 						system.close();
 						system.release();
@@ -332,12 +332,12 @@ namespace Fmod_Bank_Tools
 					Marshal.FreeHGlobal(readBuffer);
 				}
 
-				if (sound != (Sound)null)
+				if (sound != null)
 				{
 					sound.release();
 				}
 
-				if (system != (FMOD.System)null)
+				if (system != null)
 				{
 					system.release();
 				}
