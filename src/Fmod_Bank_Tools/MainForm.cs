@@ -151,7 +151,7 @@ namespace Fmod_Bank_Tools
 			int bits = 0;
 			int subsoundCount = 0;
 			int channels = 0;
-			int samplerate = 0;
+			int priority = 0;
 			float frequency = 0;			
 			StreamWriter wavtxt = null;
 			Boolean ExtractResult = true;
@@ -240,7 +240,7 @@ namespace Fmod_Bank_Tools
 							result = sound.getSubSound(i, out subsound);
 							// Rewinds the stream so readData starts at the first sample.
 							result = subsound.seekData(0);
-							result = subsound.getDefaults(out frequency, out samplerate);
+							result = subsound.getDefaults(out frequency, out priority);
 							result = subsound.getFormat(out type, out format, out channels, out bits);
 							result = subsound.getLength(out length, TIMEUNIT.PCMBYTES);
 
