@@ -17,12 +17,12 @@ namespace Fmod_Bank_Tools
         }
 
         /// <summary>
-        /// Char is a search pattern such as "*.fsb"; matching files in every subfolder are
+        /// searchPattern is a pattern such as "*.fsb"; matching files in every subfolder are
         /// returned, and a missing folder throws.
         /// </summary>
-        public static string[] Directoryinfo(string folder, string Char)
+        public static string[] Directoryinfo(string folder, string searchPattern)
         {
-            return Directory.GetFiles(folder, Char, SearchOption.AllDirectories);
+            return Directory.GetFiles(folder, searchPattern, SearchOption.AllDirectories);
         }
 
         /// <summary>
