@@ -227,7 +227,7 @@ namespace Fmod_Bank_Tools
 					{
 						// Read fsb to get the wav data and export 
 						result = Factory.System_Create(out system);							
-						// One channel is enough because the shown code only decodes sounds and
+						// One channel is enough because Extract only decodes sounds and
 						// never plays them.
 						result = system.init(1, INITFLAGS.NORMAL, extraDriverData);
 						result = system.createSound(fsb_src_path, MODE.CREATESTREAM, out sound);
