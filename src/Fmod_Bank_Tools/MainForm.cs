@@ -283,20 +283,25 @@ namespace Fmod_Bank_Tools
 					}					
 					
 					// Close all handles etc.
+					// Each is emptied once released, so a later bank without an fsb, or the
+					// catch below, does not release it again.
 					if (sound != null)
 					{
 						sound.release();
+						sound = null;
 					}
 
 					if (subsound != null)
 					{
 						subsound.release();
+						subsound = null;
 					}
 
 					if (system != null)
 					{
 						system.close();
 						system.release();
+						system = null;
 					}
 
 					wavtxt.Close();
